@@ -347,9 +347,8 @@ public class Combat_Handler : MonoBehaviour
     {
         if (setEnemy.enemyObject.currentHP <= 0 || player.currentHP <= 0)
         {
-            // SceneManager.sceneCount counts loaded scenes, not build scenes, so this index
-            // depends on how many are loaded.
-            if (player.currentHP <= 0) SceneManager.LoadScene(SceneManager.sceneCount - 1);
+            // A defeat loads the game-over scene, the last scene of the build.
+            if (player.currentHP <= 0) SceneManager.LoadScene(SceneManager.sceneCountInBuildSettings - 1);
             if (setEnemy.enemyObject.currentHP <= 0)
             {
                 setEnemy.ExpGainText(player.playerName, HandleExpGain(player.playerLvl, setEnemy.enemyObject.enemyLvl));
@@ -370,7 +369,7 @@ public class Combat_Handler : MonoBehaviour
                     else
                     {
                         isBossBattle = false;
-                        player.GetComponent<MovePlayer>().enabled = true;
+                        movePlayer.enabled = true;
                     }
                 }
             }
@@ -465,8 +464,8 @@ public class Combat_Handler : MonoBehaviour
             ResetOpponentStats(opponente);
         }
 
-        // When bossIndex equals the length this check passes and the indexing throws.
-        if (bossIndex <= bosses.Length)
+        // Once the chain is over, bossIndex equals the length and nothing starts.
+        if (bossIndex < bosses.Length)
         {
             Debug.Log(bosses[bossIndex]);
             setEnemy.enemyObject = bosses[bossIndex];
