@@ -28,7 +28,7 @@ namespace StandIn
         static Loop loop = new Loop();
         static readonly Stopwatch clock = new Stopwatch();
 
-        /// <summary>Loads scene 0, leaving whatever was open and whatever it had pending.</summary>
+        /// <summary>Loads scene 0: the open scene is destroyed and its pending continuations dropped.</summary>
         public static void Start()
         {
             quit = false;
