@@ -46,6 +46,12 @@ public class GameTests
         Play("wait 1");
     }
 
+    // Frames until the encounter's transition, timed in real time, is over (at most 10 s).
+    static void WaitForTransition()
+    {
+        for (int n = 0; n < 600 && Game.combat.transition.activeSelf; n++) Play("wait 1");
+    }
+
     // A battle against this one enemy, with no grace time and a roll that cannot fail.
     static void Encounter(Enemy foe)
     {
@@ -53,7 +59,8 @@ public class GameTests
         Game.combat.enemy = new[] { foe };
         foe.encounterChance = 0;
         Game.combat.timer = 0;
-        Play("walk 1", "wait 45");
+        Play("walk 1");
+        WaitForTransition();
     }
 
     [Fact]
@@ -132,7 +139,7 @@ public class GameTests
         Assert.Contains("[EnemyName] Slime Nv. 1", screen.ToString());
         Assert.Contains("[Panel] trigger Out", screen.ToString());
 
-        Play("wait 45");
+        WaitForTransition();
         Assert.Contains("[Panel] trigger Out\n[Panel] trigger In", screen.ToString());
         Assert.True(Game.combat.combatUI.activeSelf);
         Assert.False(Game.combat.transition.activeSelf);
