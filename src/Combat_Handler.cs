@@ -137,7 +137,7 @@ public class Combat_Handler : MonoBehaviour
         // The map position is saved before combat so EndBattle can put the player back there.
         playerPosition = playerObject.transform.position;
 
-        if (successEncounter >= enemy[randomEnemies].encounterChance)
+        if (successEncounter < enemy[randomEnemies].encounterChance)
         {
             setEnemy.enemyObject = enemy[randomEnemies];
             SetGameState();

@@ -17,7 +17,7 @@ public class Enemy : ScriptableObject
     public int def;
     public int speed;
     /// <summary>
-    /// Combat starts when a roll in [0,1] is at least this value, so a lower value means more
+    /// Combat starts when a roll in [0,1] is below this value, so a higher value means more
     /// encounters.
     /// </summary>
     public float encounterChance;

@@ -57,7 +57,7 @@ public class GameTests
     {
         ToMap();
         Game.combat.enemy = new[] { foe };
-        foe.encounterChance = 0;
+        foe.encounterChance = 1;
         Game.combat.timer = 0;
         Play("walk 1");
         WaitForTransition();
@@ -127,7 +127,7 @@ public class GameTests
     {
         ToMap();
         Game.combat.enemy = new[] { Game.slime };
-        Game.slime.encounterChance = 0;
+        Game.slime.encounterChance = 1;
         Play("walk 340");
         Assert.False(Game.combat.isFighting);
         Play("walk 30");
@@ -152,7 +152,7 @@ public class GameTests
     {
         ToMap();
         Game.combat.enemy = new[] { Game.slime };
-        Game.slime.encounterChance = 2;
+        Game.slime.encounterChance = 0;
         Game.combat.timer = 0;
         Play("walk 1");
         Assert.False(Game.combat.isFighting);
