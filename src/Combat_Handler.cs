@@ -207,9 +207,8 @@ public class Combat_Handler : MonoBehaviour
         {
 
             // Damage = round((round((magPower*mag + strPower*str)*0.4) - def)*0.7). With 10*7+0
-            // and def 5: round((28-5)*0.7)=16. High def can make it negative, which heals the
-            // enemy.
-            var damage = Mathf.RoundToInt((Mathf.RoundToInt((attack.magPower * player.mag + attack.strPower * player.str) * .4f) - setEnemy.enemyObject.def) * .7f);
+            // and def 5: round((28-5)*0.7)=16. A def above the attack gives 0, not a negative.
+            var damage = Mathf.Max(0, Mathf.RoundToInt((Mathf.RoundToInt((attack.magPower * player.mag + attack.strPower * player.str) * .4f) - setEnemy.enemyObject.def) * .7f));
             var manaCost = attack.manaCost;
 
             if (attack.attackType.ToLower() == "heal")
@@ -298,9 +297,9 @@ public class Combat_Handler : MonoBehaviour
 
                     setEnemy.enemyObject.currentMP -= setEnemy.enemyObject.attackList[randomDamageAttack].manaCost;
 
-                    // Defence is taken off using the enemy's own def, and the dialogue shows the
-                    // damage before that reduction.
-                    player.currentHP -= Mathf.RoundToInt((damage - setEnemy.enemyObject.def) * .7f);
+                    // The player's def is taken off, never below 0, and the dialogue shows the HP lost.
+                    damage = Mathf.Max(0, Mathf.RoundToInt((damage - player.def) * .7f));
+                    player.currentHP -= damage;
 
                     setEnemy.CombatDamageDialogue(setEnemy.enemyObject.enemyName, player.playerName, setEnemy.enemyObject.attackList[randomDamageAttack].attackName, damage);
                     inDialogue = true;
@@ -315,7 +314,8 @@ public class Combat_Handler : MonoBehaviour
 
                 setEnemy.enemyObject.currentMP -= setEnemy.enemyObject.attackList[data].manaCost;
 
-                player.currentHP -= Mathf.RoundToInt((damage - setEnemy.enemyObject.def) * .7f);
+                damage = Mathf.Max(0, Mathf.RoundToInt((damage - player.def) * .7f));
+                player.currentHP -= damage;
 
                 inDialogue = true;
                 setEnemy.CombatDamageDialogue(setEnemy.enemyObject.enemyName, player.playerName, setEnemy.enemyObject.attackList[data].attackName, damage);

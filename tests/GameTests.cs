@@ -164,10 +164,10 @@ public class GameTests
     {
         Encounter(Game.slime);
         Play("click Skill1");
-        Assert.Equal((24, 376), (Game.slime.currentHP, Game.player.currentHP));
+        Assert.Equal((24, 377), (Game.slime.currentHP, Game.player.currentHP));
         Assert.Contains("[PlayerLine] Ayla usou Golpe e causou 16 de dano em Slime!", screen.ToString());
-        Assert.Contains("[EnemyLine] Slime usou Investida e causou 18 de dano em Ayla!", screen.ToString());
-        Assert.Contains("[PlayerStatus] Ayla HP 376/385 MP 285/285", screen.ToString());
+        Assert.Contains("[EnemyLine] Slime usou Investida e causou 8 de dano em Ayla!", screen.ToString());
+        Assert.Contains("[PlayerStatus] Ayla HP 377/385 MP 285/285", screen.ToString());
         Assert.False(Ui.skillListUI.activeSelf);
         Play("click Skill1");
         Assert.Equal(24, Game.slime.currentHP);
@@ -188,7 +188,16 @@ public class GameTests
         Play("click Skill1");
         Assert.Contains("turno do inimigo", screen.ToString());
         Assert.DoesNotContain("turno do player", screen.ToString());
-        Assert.Equal((120, -10), (Game.wolf.currentHP, Game.player.currentHP));
+        Assert.Equal((120, -9), (Game.wolf.currentHP, Game.player.currentHP));
+    }
+
+    [Fact]
+    public void ADefenceAboveTheHitTakesNoHP()
+    {
+        Encounter(Game.slime);
+        Game.slime.def = Game.player.def = 40;
+        Play("click Skill1");
+        Assert.Equal((40, 385), (Game.slime.currentHP, Game.player.currentHP));
     }
 
     [Fact]
