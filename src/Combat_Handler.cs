@@ -273,8 +273,7 @@ public class Combat_Handler : MonoBehaviour
             // The enemy heals when it can pay for the heal and its HP is at or below 40% of max.
             if (setEnemy.enemyObject.currentMP >= setEnemy.enemyObject.attackList[healAttackIndex].manaCost && setEnemy.enemyObject.currentHP <= setEnemy.enemyObject.maxHP * .4f)
             {
-                // The enemy heal uses the player's mag and str, not the enemy's own stats.
-                var healing = Mathf.RoundToInt(((setEnemy.enemyObject.attackList[healAttackIndex].magPower * player.mag + setEnemy.enemyObject.attackList[healAttackIndex].strPower * player.str) * .6f));
+                var healing = Mathf.RoundToInt(((setEnemy.enemyObject.attackList[healAttackIndex].magPower * setEnemy.enemyObject.mag + setEnemy.enemyObject.attackList[healAttackIndex].strPower * setEnemy.enemyObject.str) * .6f));
 
                 setEnemy.enemyObject.currentHP += healing;
                 if (setEnemy.enemyObject.currentHP > setEnemy.enemyObject.maxHP) setEnemy.enemyObject.currentHP = setEnemy.enemyObject.maxHP;

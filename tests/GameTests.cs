@@ -221,8 +221,8 @@ public class GameTests
 
         Game.wolf.currentHP = 48;
         Play("click Skill1");
-        Assert.Contains("[EnemyLine] Lobo usou Uivo e recuperou 21 de HP!", screen.ToString());
-        Assert.Equal((54, 15), (Game.wolf.currentHP, Game.wolf.currentMP));
+        Assert.Contains("[EnemyLine] Lobo usou Uivo e recuperou 9 de HP!", screen.ToString());
+        Assert.Equal((42, 15), (Game.wolf.currentHP, Game.wolf.currentMP));
     }
 
     [Fact]
