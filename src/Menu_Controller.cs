@@ -69,6 +69,8 @@ public class Menu_Controller : MonoBehaviour
         {
             if (Input.anyKeyDown)
             {
+                // Escape here also pauses, so time runs again before the menu loads.
+                Time.timeScale = 1f;
                 SceneManager.LoadScene(0);
             }
 

@@ -269,8 +269,8 @@ public class GameTests
         Assert.Equal(3, Scene);
         Play("wait 1");
         Assert.Equal(3, Scene);
-        Play("press A");
-        Assert.Equal(0, Scene);
+        Play("press Escape");
+        Assert.Equal((0, 1f), (Scene, Time.timeScale));
     }
 
     // Wins the boss fight at hand with one hit, confirming each line.
