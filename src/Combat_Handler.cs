@@ -468,6 +468,7 @@ public class Combat_Handler : MonoBehaviour
         {
             Debug.Log(bosses[bossIndex]);
             setEnemy.enemyObject = bosses[bossIndex];
+            playerPosition = playerObject.transform.position;
             isBossBattle = true;
             Debug.Log(setEnemy);
             SetGameState();
