@@ -132,14 +132,14 @@ public class Combat_Handler : MonoBehaviour
     {
 
         // Picks one enemy at random and rolls against that enemy's own encounterChance.
-        int randomEnemies = Random.Range(0, enemy.Length);
+        int randomEnemy = Random.Range(0, enemy.Length);
         float successEncounter = Random.Range(0f, 1f);
         // The map position is saved before combat so EndBattle can put the player back there.
         playerPosition = playerObject.transform.position;
 
-        if (successEncounter < enemy[randomEnemies].encounterChance)
+        if (successEncounter < enemy[randomEnemy].encounterChance)
         {
-            setEnemy.enemyObject = enemy[randomEnemies];
+            setEnemy.enemyObject = enemy[randomEnemy];
             SetGameState();
             transition.SetActive(true);
             transitionAnimator.SetTrigger("Out");
@@ -249,7 +249,7 @@ public class Combat_Handler : MonoBehaviour
 
         // Random.Range on ints excludes the upper bound, so this is a valid index when the list is
         // not empty.
-        var data = Mathf.RoundToInt(Random.Range(0, setEnemy.enemyObject.attackList.Length));
+        var randomAttack = Mathf.RoundToInt(Random.Range(0, setEnemy.enemyObject.attackList.Length));
 
         List<int> damageAttackIndices = new List<int>();
 
@@ -307,17 +307,17 @@ public class Combat_Handler : MonoBehaviour
         }
         else
         {
-            if (setEnemy.enemyObject.currentMP >= setEnemy.enemyObject.attackList[data].manaCost)
+            if (setEnemy.enemyObject.currentMP >= setEnemy.enemyObject.attackList[randomAttack].manaCost)
             {
-                var damage = Mathf.RoundToInt((setEnemy.enemyObject.attackList[data].magPower * setEnemy.enemyObject.mag + setEnemy.enemyObject.attackList[data].strPower * setEnemy.enemyObject.str) * .6f);
+                var damage = Mathf.RoundToInt((setEnemy.enemyObject.attackList[randomAttack].magPower * setEnemy.enemyObject.mag + setEnemy.enemyObject.attackList[randomAttack].strPower * setEnemy.enemyObject.str) * .6f);
 
-                setEnemy.enemyObject.currentMP -= setEnemy.enemyObject.attackList[data].manaCost;
+                setEnemy.enemyObject.currentMP -= setEnemy.enemyObject.attackList[randomAttack].manaCost;
 
                 damage = Mathf.Max(0, Mathf.RoundToInt((damage - player.def) * .7f));
                 player.currentHP -= damage;
 
                 inDialogue = true;
-                setEnemy.CombatDamageDialogue(setEnemy.enemyObject.enemyName, player.playerName, setEnemy.enemyObject.attackList[data].attackName, damage);
+                setEnemy.CombatDamageDialogue(setEnemy.enemyObject.enemyName, player.playerName, setEnemy.enemyObject.attackList[randomAttack].attackName, damage);
 
             }
             else
