@@ -73,7 +73,7 @@ public class Combat_Handler : MonoBehaviour
         }
 
         if (timer > 0f)
-            timer -= 1f * Time.deltaTime;
+            timer -= Time.deltaTime;
 
         // The skill list is hidden while a dialogue box is up, so no attack can be queued during a
         // message.
@@ -209,7 +209,6 @@ public class Combat_Handler : MonoBehaviour
             // Damage = round((round((magPower*mag + strPower*str)*0.4) - def)*0.7). With 10*7+0
             // and def 5: round((28-5)*0.7)=16. A def above the attack gives 0, not a negative.
             var damage = Mathf.Max(0, Mathf.RoundToInt((Mathf.RoundToInt((attack.magPower * player.mag + attack.strPower * player.str) * .4f) - setEnemy.enemyObject.def) * .7f));
-            var manaCost = attack.manaCost;
 
             if (attack.attackType.ToLower() == "heal")
             {
@@ -230,7 +229,7 @@ public class Combat_Handler : MonoBehaviour
             }
             // Mana is spent only after a successful cast; with too little mana the turn shows a
             // message only.
-            player.currentMP -= manaCost;
+            player.currentMP -= attack.manaCost;
             setEnemy.UpdateUI();
         }
         else
@@ -249,7 +248,7 @@ public class Combat_Handler : MonoBehaviour
 
         // Random.Range on ints excludes the upper bound, so this is a valid index when the list is
         // not empty.
-        var randomAttack = Mathf.RoundToInt(Random.Range(0, setEnemy.enemyObject.attackList.Length));
+        var randomAttack = Random.Range(0, setEnemy.enemyObject.attackList.Length);
 
         List<int> damageAttackIndices = new List<int>();
 
@@ -273,7 +272,7 @@ public class Combat_Handler : MonoBehaviour
             // The enemy heals when it can pay for the heal and its HP is at or below 40% of max.
             if (setEnemy.enemyObject.currentMP >= setEnemy.enemyObject.attackList[healAttackIndex].manaCost && setEnemy.enemyObject.currentHP <= setEnemy.enemyObject.maxHP * .4f)
             {
-                var healing = Mathf.RoundToInt(((setEnemy.enemyObject.attackList[healAttackIndex].magPower * setEnemy.enemyObject.mag + setEnemy.enemyObject.attackList[healAttackIndex].strPower * setEnemy.enemyObject.str) * .6f));
+                var healing = Mathf.RoundToInt((setEnemy.enemyObject.attackList[healAttackIndex].magPower * setEnemy.enemyObject.mag + setEnemy.enemyObject.attackList[healAttackIndex].strPower * setEnemy.enemyObject.str) * .6f);
 
                 setEnemy.enemyObject.currentHP += healing;
                 if (setEnemy.enemyObject.currentHP > setEnemy.enemyObject.maxHP) setEnemy.enemyObject.currentHP = setEnemy.enemyObject.maxHP;
@@ -286,7 +285,7 @@ public class Combat_Handler : MonoBehaviour
             // escolhendo um ataque de dano caso o inimigo esteja com vida acima de 40%
             {
                 // With no damage skills the index stays 0, which is the heal skill.
-                var randomDamageAttack = Mathf.RoundToInt(Random.Range(0, damageAttackIndices.Count));
+                var randomDamageAttack = Random.Range(0, damageAttackIndices.Count);
                 if (damageAttackIndices.Count > 0) randomDamageAttack = damageAttackIndices[randomDamageAttack];
 
                 if (setEnemy.enemyObject.currentMP >= setEnemy.enemyObject.attackList[randomDamageAttack].manaCost)
