@@ -134,8 +134,6 @@ public class Combat_Handler : MonoBehaviour
         // Picks one enemy at random and rolls against that enemy's own encounterChance.
         int randomEnemy = Random.Range(0, enemy.Length);
         float successEncounter = Random.Range(0f, 1f);
-        // The map position is saved before combat so EndBattle can put the player back there.
-        playerPosition = playerObject.transform.position;
 
         if (successEncounter < enemy[randomEnemy].encounterChance)
         {
@@ -434,11 +432,13 @@ public class Combat_Handler : MonoBehaviour
     }
 
     /// <summary>
-    /// Puts the player into combat mode: saves rotation, stops movement, swaps the animator and
-    /// cameras.
+    /// Puts the player into combat mode: saves position and rotation, stops movement, swaps the
+    /// animator and cameras.
     /// </summary>
     private void SetGameState()
     {
+        // The map position is saved before combat so EndBattle can put the player back there.
+        playerPosition = playerObject.transform.position;
         playerRotation = playerObject.transform.rotation;
         isFighting = true;
         movePlayer.enabled = false;
@@ -467,7 +467,6 @@ public class Combat_Handler : MonoBehaviour
         {
             Debug.Log(bosses[bossIndex]);
             setEnemy.enemyObject = bosses[bossIndex];
-            playerPosition = playerObject.transform.position;
             isBossBattle = true;
             Debug.Log(setEnemy);
             SetGameState();
